@@ -1,0 +1,9 @@
+using System;
+
+namespace Thorlabs.WPF.SharedLibrary.MessengerArgs
+{
+    public class DeviceConnectingArgs
+    {
+        public Boolean IsConnecting { get; set; }
+    }
+}
