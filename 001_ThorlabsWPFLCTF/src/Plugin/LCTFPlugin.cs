@@ -18,6 +18,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Thorlabs.PluginInterfaces;
 using Thorlabs.WPF.LCTF.Common;
 using Thorlabs.WPF.LCTF.DataServices;
@@ -28,6 +29,7 @@ using Thorlabs.WPF.SharedLibrary.DataServices;
 using Thorlabs.WPF.SharedLibrary.Localization;
 using Thorlabs.WPF.SharedLibrary.Option;
 using Thorlabs.WPF.SharedLibrary.PoolingService;
+using GenericDeviceCommandProvider = Thorlabs.WPF.SharedLibrary.DeviceDataService.GenericDeviceCommandProvider;
 
 namespace Thorlabs.WPF.LCTF.Plugin
 {

@@ -301,8 +301,8 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             else
             {
                 // If the device is still calibrating, no completion message is sent here.
-                GraphicalMotionStatus status = dataService.Get_Status();
-                if (status != GraphicalMotionStatus.Calibrating)
+                TempStatus status = dataService.Get_Status();
+                if (status != TempStatus.Calibrating)
                 {
                     messenger.Send<StatusMessageArgs>(new StatusMessageArgs("Initializationcompleted"));
                 }
@@ -374,12 +374,12 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
             try
             {
-                GraphicalMotionStatus status;
+                TempStatus status;
                 while (true)
                 {
                     status = dataService.Get_Status();
 
-                    if (status != GraphicalMotionStatus.Calibrating)
+                    if (status != TempStatus.Calibrating)
                         break;
 
                     System.Threading.Thread.Sleep(1000);
