@@ -113,7 +113,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
             {
                 return null;
             }
-            var portsResult = ports.Where(result=>!result.StartsWith("\0")).ToList();
+            var portsResult = ports.Where(result=>!result.StartsWith("\0", StringComparison.Ordinal)).ToList();
 
             return portsResult;
         }

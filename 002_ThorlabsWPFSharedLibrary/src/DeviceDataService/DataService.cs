@@ -104,7 +104,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             {
                 return null;
             }
-            var result = array.Where((a) => !a.StartsWith("\0")).ToList();
+            var result = array.Where((a) => !a.StartsWith("\0", StringComparison.Ordinal)).ToList();
             return result;
         }
 
