@@ -4,6 +4,7 @@
  * the localized text of the last StatusMessageArgs sent on the plug-in's messenger.
  */
 using System;
+using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,6 +36,7 @@ namespace Thorlabs.WPF.LCTF.View
             InitializeComponent();
             _viewModel = new FrontPanelViewModel(localServiceLocator);
             DataContext = _viewModel;
+            _viewModel.PropertyChanged += OnViewModelPropertyChanged;
             localServiceLocator.GetInstance<IMessenger>().Register<StatusMessageArgs>(this, ShowStatus);
         }
 
@@ -84,6 +86,23 @@ namespace Thorlabs.WPF.LCTF.View
             if (_viewModel.IsConnected)
             {
                 Task.Run(() => _viewModel.GetFSTime());
+            }
+        }
+
+        /// <summary>
+        /// Fetches the map again while it is open, when the bandwidth mode changes or a connection sets the wavelength range.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(FrontPanelViewModel.CurBandWidthMode) || e.PropertyName == nameof(FrontPanelViewModel.WavelengthRange))
+            {
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (SwitchingTimeExpander.IsExpanded)
+                    {
+                        OnSwitchingTimeExpanded(SwitchingTimeExpander, null);
+                    }
+                }));
             }
         }
 
