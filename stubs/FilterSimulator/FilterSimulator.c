@@ -113,6 +113,21 @@ static int isOpen(int hdl)
     return hdl >= 0 && hdl == filter.handle;
 }
 
+/* Stores a mode numbered from 1 to max: -1 when the handle isn't open, -2 when the mode is out of range. */
+static int setMode(int hdl, int value, int max, int *mode)
+{
+    if (!isOpen(hdl))
+    {
+        return -1;
+    }
+    if (value < 1 || value > max)
+    {
+        return -2;
+    }
+    *mode = value;
+    return 0;
+}
+
 static int isGeneration2(void)
 {
     return strncmp(filter.model, GENERATION2_PREFIX, strlen(GENERATION2_PREFIX)) == 0;
@@ -260,16 +275,7 @@ EXPORT int fnUART_LIBRARY_Get(int hdl, const char *str, char *b)
 
 EXPORT int kurios_Set_OutputMode(int hdl, int value)
 {
-    if (!isOpen(hdl))
-    {
-        return -1;
-    }
-    if (value < 1 || value > 5)
-    {
-        return -2;
-    }
-    filter.outputMode = value;
-    return 0;
+    return setMode(hdl, value, 5, &filter.outputMode);
 }
 
 EXPORT int kurios_Set_BandwidthMode(int hdl, int value)
@@ -402,16 +408,7 @@ EXPORT int kurios_Set_DefaultTimeIntervalForSequence(int hdl, int value)
 
 EXPORT int kurios_Set_TriggerOutSignalMode(int hdl, int value)
 {
-    if (!isOpen(hdl))
-    {
-        return -1;
-    }
-    if (value < 1 || value > 3)
-    {
-        return -2;
-    }
-    filter.signalMode = value;
-    return 0;
+    return setMode(hdl, value, 3, &filter.signalMode);
 }
 
 EXPORT int kurios_Set_ForceTrigger(int hdl)
@@ -421,16 +418,7 @@ EXPORT int kurios_Set_ForceTrigger(int hdl)
 
 EXPORT int kurios_Set_TriggerOutTimeMode(int hdl, int value)
 {
-    if (!isOpen(hdl))
-    {
-        return -1;
-    }
-    if (value < 1 || value > 2)
-    {
-        return -2;
-    }
-    filter.timeMode = value;
-    return 0;
+    return setMode(hdl, value, 2, &filter.timeMode);
 }
 
 /* Only 0 is taken: it leaves the dark mode. */
