@@ -203,8 +203,9 @@ namespace Thorlabs.WPF.SharedLibrary
         {
             var fileInfo = new FileInfo(filename);
             var fileAcl = fileInfo.GetAccessControl();
-            fileAcl.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
-            fileAcl.AddAccessRule(new FileSystemAccessRule("Users", FileSystemRights.FullControl, AccessControlType.Allow));
+            // Well-known SIDs, so the groups are found whatever the language of Windows is.
+            fileAcl.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow));
+            fileAcl.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), FileSystemRights.FullControl, AccessControlType.Allow));
             fileInfo.SetAccessControl(fileAcl);
         }
 

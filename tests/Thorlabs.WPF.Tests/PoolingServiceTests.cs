@@ -46,6 +46,9 @@ namespace Thorlabs.WPF.Tests
             Assert.True(dropped.Wait(5000));
             Assert.Equal("DeviceDropped", dropArgs.WarningMessage);
             Assert.True(dropArgs.IsShowWarning);
+            var stop = new Thread(pooling.StopPooling) { IsBackground = true };
+            stop.Start();
+            Assert.True(stop.Join(5000));
             pooling.Dispose();
         }
     }

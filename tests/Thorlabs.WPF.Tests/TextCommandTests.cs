@@ -1,7 +1,8 @@
 /*
  * The text commands of both data services with the simulated filter behind them: a set, a query
- * whose echo reply is parsed, and an undefined command's error text.
+ * whose echo reply is parsed, and an undefined command's error text; and a queued call that throws.
  */
+using System;
 using Thorlabs.WPF.LCTF.DataServices;
 using Thorlabs.WPF.SharedLibrary.DeviceDataService;
 using Xunit;
@@ -39,7 +40,7 @@ namespace Thorlabs.WPF.Tests
             {
                 Assert.True(dataService.TryOpenDevice("SIM1", out string error));
 
-                Assert.True(dataService.TrySetDeviceValue("GAIN=5", error));
+                Assert.True(dataService.TrySetDeviceValue("GAIN=5", out error));
                 Assert.Equal("5", dataService.TryGetDeviceValue("GAIN?"));
                 Assert.Null(dataService.TryGetDeviceValue("OFFSET?", 256, out error));
                 Assert.Equal("cmd not defined", error);
@@ -48,6 +49,19 @@ namespace Thorlabs.WPF.Tests
             {
                 dataService.Dispose();
             }
+        }
+
+        [Fact]
+        public void QueuedCallThatThrows_GivesMinusOneToTheWaitingCaller()
+        {
+            var dataServicesCall = new Thorlabs.WPF.SharedLibrary.DataServices.ExecutionObject(() => throw new InvalidOperationException());
+            var deviceDataServiceCall = new ExecutionObject(() => throw new InvalidOperationException());
+
+            dataServicesCall.Invoke();
+            deviceDataServiceCall.Invoke();
+
+            Assert.Equal(-1, dataServicesCall.WaitResult());
+            Assert.Equal(-1, deviceDataServiceCall.WaitResult());
         }
     }
 }

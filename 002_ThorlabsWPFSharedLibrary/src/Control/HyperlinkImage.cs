@@ -30,7 +30,7 @@ namespace Thorlabs.WPF.SharedLibrary.Control
 
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {
-            base.OnMouseEnter(e);
+            base.OnMouseDown(e);
 
             // Reads the dependency property here on the UI thread, because the worker below may
             // not call GetValue. The lambda uses this local copy.
@@ -48,6 +48,7 @@ namespace Thorlabs.WPF.SharedLibrary.Control
                             StartInfo = {WindowStyle = ProcessWindowStyle.Normal, UseShellExecute = true, FileName = url, ErrorDialog = true}
                         };
                         proc.Start();
+                        proc.Dispose();
                     }
                     catch (System.Exception ex)
                     {

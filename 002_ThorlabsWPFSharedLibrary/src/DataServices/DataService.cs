@@ -18,7 +18,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
 {
     public abstract class DataService
     {
-        private bool _isStopQueue;
+        private volatile bool _isStopQueue;
         private Thread _queueThread;
 
         protected ConcurrentQueue<ExecutionObject> SerialQueue;
@@ -75,14 +75,14 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         }       
 
         /// <summary>
-        /// Bypasses the queue. Any exception from the provider is turned into false.
+        /// Bypasses the queue. A nonzero code or any exception from the provider is turned into
+        /// false.
         /// </summary>
         public bool TrySetTimeout(int time)
         {
             try
             {
-                commandProvider.Timeout(_deviceHandle, time);
-                return true;
+                return commandProvider.Timeout(_deviceHandle, time) == 0;
             }
             catch
             {
@@ -130,6 +130,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 if (_deviceHandle >= 0)
                 {
                     commandProvider.Close(_deviceHandle);
+                    _deviceHandle = -1;
                 }
                 _deviceHandle = commandProvider.Open(serialNo, baudRate, timeout);
                 if (_deviceHandle >= 0)
@@ -138,12 +139,14 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                     IsConnected = true;
                     return true;
                 }
+                IsConnected = false;
                 SerialNO = "";
                 error = "Connect failed";
                 return false;
             }
             catch (Exception e)
             {
+                IsConnected = false;
                 SerialNO = "";
                 error = e.Message;
                 return false;
@@ -340,7 +343,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                                 stringBuilder.Append(ts[i]);
                                 stringBuilder.Append(@"\b");
                             }
-                            var toReturn = stringBuilder.ToString().TrimEnd("\\b".ToCharArray());
+                            var toReturn = stringBuilder.ToString(0, stringBuilder.Length - 2);
                             return toReturn;
                         }
                         else if (ts.Length == 3)
@@ -361,7 +364,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                                 stringBuilder.Append(ts[i]);
                                 stringBuilder.Append(@"\b");
                             }
-                            var toReturn = stringBuilder.ToString().TrimEnd("\\b".ToCharArray());
+                            var toReturn = stringBuilder.ToString(0, stringBuilder.Length - 2);
                             return toReturn;
                         }
                         else if (ts.Length == 2)
@@ -404,13 +407,14 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         public void Dispose()
         {
             // Closes through the queue while the worker is still running. Then it sets the stop
-            // flag and wakes the loop so it can exit.
+            // flag, wakes the loop and waits for it to exit before the event is disposed.
             if (IsConnected)
             {
                 TryCloseDevice();
             }
             _isStopQueue = true;
             _autoResetEve.Set();
+            _queueThread.Join();
             _autoResetEve.Dispose();
         }
 
@@ -427,9 +431,10 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         public object Result { get; private set; }
 
         /// <summary>
-        /// Each object has its own event, so a caller only waits for its own call.
+        /// Each object has its own event, so a caller only waits for its own call. The slim event
+        /// takes no operating system handle for a wait on the queued call.
         /// </summary>
-        private AutoResetEvent _autoResetEve = new AutoResetEvent(false);
+        private ManualResetEventSlim _resultEve = new ManualResetEventSlim(false);
 
         public ExecutionObject(Func<object> target)
         {
@@ -439,14 +444,21 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         public void Invoke()
         {
             // Result is stored before the event is set, so WaitResult returns the value from this
-            // call.
-            Result = ExecutionFunc.Invoke();
-            _autoResetEve.Set();
+            // call; a call that throws gives -1, as the callback form of TrySetDeviceValue does.
+            try
+            {
+                Result = ExecutionFunc.Invoke();
+            }
+            catch (Exception)
+            {
+                Result = -1;
+            }
+            _resultEve.Set();
         }
 
         public object WaitResult()
         {
-            _autoResetEve.WaitOne();
+            _resultEve.Wait();
             return Result;
         }        
     }

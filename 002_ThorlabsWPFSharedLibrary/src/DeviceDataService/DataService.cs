@@ -14,7 +14,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
 
         private AutoResetEvent _autoResetEve = new AutoResetEvent(false);
 
-        private bool _isStopQueue;
+        private volatile bool _isStopQueue;
 
         private Thread _queueThread;
 
@@ -73,8 +73,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
         {
             try
             {
-                GenericDeviceCommandProvider.fnUART_LIBRARY_timeout(_deviceHandle, time);
-                return true;
+                return GenericDeviceCommandProvider.fnUART_LIBRARY_timeout(_deviceHandle, time) == 0;
             }
             catch (Exception e)
             {
@@ -116,6 +115,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                 if (_deviceHandle >= 0)
                 {
                     GenericDeviceCommandProvider.fnUART_LIBRARY_close(_deviceHandle);
+                    _deviceHandle = -1;
                 }
                 _deviceHandle = GenericDeviceCommandProvider.fnUART_LIBRARY_open(serialNo, 115200, 3);
                 if (_deviceHandle >= 0)
@@ -126,6 +126,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                 }
                 else
                 {
+                    IsConnected = false;
                     SerialNO = "";
                     error = "Connect failed";
                     LogHelper.Error(error);
@@ -134,6 +135,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             }
             catch (Exception e)
             {
+                IsConnected = false;
                 SerialNO = "";
                 error = e.Message;
                 LogHelper.Error(error);
@@ -146,7 +148,9 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             IsConnected = false;
             Func<object> func = () =>
             {
-                return GenericDeviceCommandProvider.fnUART_LIBRARY_close(_deviceHandle);
+                int closed = GenericDeviceCommandProvider.fnUART_LIBRARY_close(_deviceHandle);
+                _deviceHandle = -1;
+                return closed;
             };
 
             ExecutionObject executionObject = new ExecutionObject(func);
@@ -157,7 +161,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             return result == 0;
         }
 
-        public bool TrySetDeviceValue(string command, string error)
+        public bool TrySetDeviceValue(string command, out string error)
         {
             error = null;
             Func<object> func = () =>
@@ -324,7 +328,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                                 sb.Append(splitstring[i]);
                                 sb.Append("\\b");
                             }
-                            var tempRes = sb.ToString().TrimEnd("\\b".ToCharArray());
+                            var tempRes = sb.ToString(0, sb.Length - 2);
                             return tempRes;
                         }
                         else if(splitstring.Length==3)
@@ -343,7 +347,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                                 sb.Append(splitstring[i]);
                                 sb.Append("\\b");
                             }
-                            var tempRes = sb.ToString().TrimEnd("\\b".ToCharArray());
+                            var tempRes = sb.ToString(0, sb.Length - 2);
                             return tempRes;
                         }
                         else if(splitstring.Length==2)
@@ -393,6 +397,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             }
             _isStopQueue = true;
             _autoResetEve.Set();
+            _queueThread.Join();
             _autoResetEve.Dispose();
         }
 

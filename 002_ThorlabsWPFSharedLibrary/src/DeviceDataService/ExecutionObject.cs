@@ -8,7 +8,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
     {
         #region Field
 
-        private AutoResetEvent _autoResetEve = new AutoResetEvent(false);
+        private ManualResetEventSlim _resultEve = new ManualResetEventSlim(false);
 
         #endregion
 
@@ -33,13 +33,20 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
 
         public void Invoke()
         {
-            Result = ExecutionFunc.Invoke();
-            _autoResetEve.Set();
+            try
+            {
+                Result = ExecutionFunc.Invoke();
+            }
+            catch (Exception)
+            {
+                Result = -1;
+            }
+            _resultEve.Set();
         }
 
         public object WaitResult()
         {
-            _autoResetEve.WaitOne();
+            _resultEve.Wait();
             return Result;
         }
 

@@ -39,7 +39,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
         /// <param name="command">The command.</param>
         /// <param name="error">The error.</param>
         /// <returns></returns>
-        bool TrySetDeviceValue(String command, string error);
+        bool TrySetDeviceValue(String command, out string error);
 
         void TrySetDeviceValue(String command);
 

@@ -87,7 +87,7 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         /// </summary>
         public void SetLanguage(string languageName)
         {
-            SupportLanguage s = SupportLanguages.Cast<SupportLanguage>().FirstOrDefault(w => w.LanguageName == languageName);
+            SupportLanguage s = SupportLanguages?.Cast<SupportLanguage>().FirstOrDefault(w => w.LanguageName == languageName);
             SetLanguage(s);
         }
 

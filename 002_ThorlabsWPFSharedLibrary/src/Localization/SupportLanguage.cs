@@ -50,7 +50,15 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
                 }
                 catch (CultureNotFoundException)
                 {
-                    return CultureInfo.CreateSpecificCulture(LanguageName);
+                    try
+                    {
+                        return CultureInfo.CreateSpecificCulture(LanguageName);
+                    }
+                    catch (CultureNotFoundException)
+                    {
+                        // Not a culture name either: LanguageDisplay then shows the name itself.
+                        return null;
+                    }
                 }
             }
         }

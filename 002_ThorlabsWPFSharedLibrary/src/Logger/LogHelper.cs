@@ -11,32 +11,35 @@ namespace Thorlabs.WPF.SharedLibrary.Logger
 {
     public class LogHelper
     {
-        private static bool _hasInit = false;
+        private static volatile bool _hasInit = false;
         private static readonly object _lock = new object();
-        private static ILog _log;
 
         /// <summary>
         /// 包装日志组件，获得日志类型和当前日志调用者类型
         /// </summary>
         private static ILog GetLog()
         {
-            if (_log == null)
+            if (!_hasInit)
             {
                 lock(_lock)
                 {
-                    if (_log == null)
+                    if (!_hasInit)
                     {
-                        StackTrace st = new StackTrace(true);
-                        MethodBase mb = st.GetFrame(2).GetMethod();
-                        _log = LogManager.GetLogger(mb.DeclaringType);
-                        if (!_hasInit)
+                        // A failed Init is not tried again, so later calls log without an appender.
+                        try
                         {
                             Init(false);
+                        }
+                        finally
+                        {
+                            _hasInit = true;
                         }
                     }
                 }
             }
-            return _log;
+            StackTrace st = new StackTrace(true);
+            MethodBase mb = st.GetFrame(2).GetMethod();
+            return LogManager.GetLogger(mb.DeclaringType);
         }
 
         private static void LoadFileAppender()

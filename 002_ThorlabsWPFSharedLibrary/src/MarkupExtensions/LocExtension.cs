@@ -81,12 +81,15 @@ namespace Thorlabs.WPF.SharedLibrary.MarkupExtensions
                     locBinding.StringFormat = StringFormat;
 
                     var provideValueTarget = serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
-                    if ((object)provideValueTarget is Setter)
+                    if (provideValueTarget.TargetObject is Setter)
                         return locBinding;
                     return locBinding.ProvideValue(serviceProvider);
                 }             
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+            }
             return Item;
         }
     }

@@ -7,9 +7,13 @@ namespace Thorlabs.WPF.SharedLibrary.PoolingService
     public class PoolingService : IPoolingService
     {
         private bool _isStopPooling;
-        private AutoResetEvent _poolingStopEve = new AutoResetEvent(false);
+        /// <summary>
+        /// Set while no round is running, so StopPooling returns at once when polling has not
+        /// started or has halted on a dropped connection.
+        /// </summary>
+        private ManualResetEvent _poolingStopEve = new ManualResetEvent(true);
         private ManualResetEvent _poolingEve = new ManualResetEvent(false);
-        private GetDeviceValueArgs _poolingArgs;
+        private GetDeviceValueArgs _poolingArgs = new GetDeviceValueArgs { IsConnected = true };
         private Thread _poolingThread;
         private int Interval=1000;
         GalaSoft.MvvmLight.Messaging.IMessenger messenger;
@@ -24,7 +28,6 @@ namespace Thorlabs.WPF.SharedLibrary.PoolingService
 
         private void OnPooling()
         {
-            _poolingArgs = new GetDeviceValueArgs{IsConnected=true};
             while(!_isStopPooling)
             {
                 _poolingEve.WaitOne();
@@ -33,12 +36,14 @@ namespace Thorlabs.WPF.SharedLibrary.PoolingService
                     return;
                 }
 
+                _poolingStopEve.Reset();
                 _poolingArgs.IsCanceled = false;
                 messenger.Send(_poolingArgs);
                 if (!_poolingArgs.IsConnected)
                 {
                     _poolingArgs.IsConnected = true;
                     _poolingEve.Reset();
+                    _poolingStopEve.Set();
                     messenger.Send(new ConnectionDropedArgs
                     {
                         WarningMessage = _poolingArgs.WarningMessage,

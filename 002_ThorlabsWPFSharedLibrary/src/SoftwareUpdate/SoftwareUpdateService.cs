@@ -84,10 +84,11 @@ namespace Thorlabs.WPF.SharedLibrary.SoftwareUpdate
         {
             var request = (HttpWebRequest)WebRequest.Create(_checkUptUrl);
             request.Timeout = 3000;
-            var res = (HttpWebResponse)request.GetResponse();
-            var stream = res.GetResponseStream();
-            var reader = new StreamReader(stream);
-            return reader.ReadToEnd();
+            using (var res = (HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(res.GetResponseStream()))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         /// <summary>
