@@ -35,6 +35,7 @@ namespace Thorlabs.WPF.Tests
             Assert.Equal(BandWidthModes.wide, manual.BandWidthMode);
             Assert.Equal(ControlModes.Manual, manual.ControlMode);
             Assert.Equal(TriggerModes.None, manual.TriggerMode);
+            Assert.Empty(manual.Sequences);
 
             DeviceProfileModel trigger = RoundTrip(new DeviceProfileModel
             {

@@ -93,6 +93,7 @@ namespace Thorlabs.WPF.Tests
         [Theory]
         [InlineData("A1,LCTF unit,B2,other,C3,small lctf", "A1,C3")]
         [InlineData("B2,other", "")]
+        [InlineData("A1,LCTF unit,B2", "A1")]
         public void GetAvailableDevices_KeepsIdsWhoseDescriptionHoldsTheShortName(string ports, string expected)
         {
             Environment.SetEnvironmentVariable("FILTERSIM_PORTS", ports);

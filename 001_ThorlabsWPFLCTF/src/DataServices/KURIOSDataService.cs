@@ -270,11 +270,11 @@ namespace Thorlabs.WPF.LCTF.DataServices
                 {
                     string[] everySeq = seq[i].Split('=');
                     // A piece without '=' aborts the whole read, while a piece with '=' but fewer
-                    // than two space-separated items is skipped without error.
+                    // than three space-separated items is skipped without error.
                     if (everySeq.Length >= 2)
                     {
                         string[] items = everySeq[1].Split(' ');
-                        if (items.Length >= 2)
+                        if (items.Length >= 3)
                         {
                             SequenceModel m = new SequenceModel();
                             m.ID = i + 1;

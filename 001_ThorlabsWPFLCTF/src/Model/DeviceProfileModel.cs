@@ -87,6 +87,8 @@ namespace Thorlabs.WPF.LCTF.Model
             }
 
 
+            // The list starts empty, so a profile saved without steps reads back with none.
+            this.Sequences = new List<SequenceModel>();
             node = root.Element("Sequence_Wavelength");
             if (node != null && node.Value != "")
             {
@@ -110,7 +112,7 @@ namespace Thorlabs.WPF.LCTF.Model
             if (node != null && node.Value != "")
             {
                 int cnt = 0;
-                node.Value.Split(',').Select(x => { if (Enum.TryParse(x, out BandWidthModes bwMode)) { this.Sequences[cnt++].BandWidthModes = bwMode; } return cnt; }
+                node.Value.Split(',').Select(x => { if (Enum.TryParse(x, out BandWidthModes bwMode)) { this.Sequences[cnt].BandWidthModes = bwMode; } return ++cnt; }
                 ).ToList();
             }
 

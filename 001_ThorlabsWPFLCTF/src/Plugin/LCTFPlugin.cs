@@ -56,10 +56,13 @@ namespace Thorlabs.WPF.LCTF.Plugin
             }
             else
             {
-                var regKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey("Software\\Thorlabs\\" + ThorlabsProduct.ProductName);
+                var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                var regKey = baseKey.OpenSubKey("Software\\Thorlabs\\" + ThorlabsProduct.ProductName);
+                baseKey.Dispose();
                 if (regKey != null)
                 {
                     string path = Convert.ToString(regKey.GetValue("AppPath"));
+                    regKey.Dispose();
                     if (Directory.Exists(path))
                     {
                         ThorlabsProduct.InstallDirectory = path;
@@ -135,10 +138,11 @@ namespace Thorlabs.WPF.LCTF.Plugin
 
         public override void Dispose()
         {
-            // Only the pooling and data services are released here; the containers and views are
-            // left as they are.
+            // The pooling and data services are released and the UI's themes taken out of the
+            // application's resources; the containers and views are left as they are.
             _localServiceLocator.GetInstance<IPoolingService>().Dispose();
             _localServiceLocator.GetInstance<DataService>().Dispose();
+            _pluginUI.RemoveThemes();
         }
     }
 
@@ -230,9 +234,10 @@ namespace Thorlabs.WPF.LCTF.Plugin
 
             filterResult = resultArray.Where(result => !result.StartsWith("\0", StringComparison.Ordinal)).ToList<string>();
             // Entries come in pairs of id then description; an id is kept when its description
-            // contains the product short display name, ignoring case. For example, "A1,filter
-            // unit,B2,other" with short name "Filter" gives devices "A1".
-            for (int i = 0; i < filterResult.Count; i += 2)
+            // contains the product short display name, ignoring case, and a last id without a
+            // description is passed over. For example, "A1,filter unit,B2,other" with short name
+            // "Filter" gives devices "A1".
+            for (int i = 0; i + 1 < filterResult.Count; i += 2)
             {
                 if (filterResult[i + 1].ToLower().Contains(ThorlabsProduct.ProductShortDisplayName.ToLower()))
                 {
@@ -258,6 +263,7 @@ namespace Thorlabs.WPF.LCTF.Plugin
         bool isStandAlone;
         private View.ToolBar _toolBar;
         private View.MainView _mainView;
+        private System.Windows.ResourceDictionary[] _themes;
 
         public LCTFPluginUI(bool IsStandAlone, UnityServiceLocator LocalServiceLocator)
         {
@@ -265,9 +271,13 @@ namespace Thorlabs.WPF.LCTF.Plugin
 
             GalaSoft.MvvmLight.Threading.DispatcherHelper.Initialize();
             // Requires a running WPF Application; the shared theme is merged before the plugin
-            // theme, so for duplicate keys the plugin theme takes precedence.
-            System.Windows.Application.Current.Resources.MergedDictionaries.Add(new System.Windows.ResourceDictionary { Source = new Uri("pack://application:,,,/Thorlabs.WPF.SharedLibrary;component/Resources/Theme.xaml") });
-            System.Windows.Application.Current.Resources.MergedDictionaries.Add(new System.Windows.ResourceDictionary { Source = new Uri("pack://application:,,,/Thorlabs.WPF.LCTF;component/Resources/Theme.xaml") });
+            // theme, so for duplicate keys the plugin theme takes precedence; RemoveThemes takes
+            // them out again when the plugin is disposed.
+            _themes = new[] { new System.Windows.ResourceDictionary { Source = new Uri("pack://application:,,,/Thorlabs.WPF.SharedLibrary;component/Resources/Theme.xaml") }, new System.Windows.ResourceDictionary { Source = new Uri("pack://application:,,,/Thorlabs.WPF.LCTF;component/Resources/Theme.xaml") } };
+            foreach (var theme in _themes)
+            {
+                System.Windows.Application.Current.Resources.MergedDictionaries.Add(theme);
+            }
 
             _toolBar = new View.ToolBar(isStandAlone, LocalServiceLocator);
             _mainView = new View.MainView(LocalServiceLocator);
@@ -281,6 +291,17 @@ namespace Thorlabs.WPF.LCTF.Plugin
         public System.Windows.FrameworkElement GetMainView()
         {
             return _mainView;
+        }
+
+        /// <summary>
+        /// Takes the themes that the constructor merged out of the application's resources.
+        /// </summary>
+        public void RemoveThemes()
+        {
+            foreach (var theme in _themes)
+            {
+                System.Windows.Application.Current.Resources.MergedDictionaries.Remove(theme);
+            }
         }
     }
 
@@ -314,6 +335,7 @@ namespace Thorlabs.WPF.LCTF.Plugin
             }
 
             var xDoc = System.Xml.Linq.XDocument.Load(stream);
+            stream.Dispose();
             this.actions = new List<DeviceAction>();
 
             var actions = xDoc.Descendants("LCTFActions").Elements("Action");

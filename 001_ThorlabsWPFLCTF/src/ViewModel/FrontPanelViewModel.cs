@@ -746,7 +746,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 {
                     strArray = str.Split(',');
                     int result1;
-                    if (!int.TryParse(strArray[0], out int result))
+                    if (strArray.Length < 3 || !int.TryParse(strArray[0], out int result))
                         break;
                     if (!int.TryParse(strArray[1], out result1))
                         break;
@@ -1042,9 +1042,9 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 };
                 if (dlg.ShowDialog() != true)
                     return;
+                int wavelengthInterval = (WavelengthRange.Max - WavelengthRange.Min) / FSTime.GetLength(0);
                 FileStream stream = new FileStream(dlg.FileName, FileMode.Create);
                 StreamWriter streamWriter = new StreamWriter(stream, Encoding.UTF8);
-                int wavelengthInterval = (WavelengthRange.Max - WavelengthRange.Min) / FSTime.GetLength(0);
                 int startIndex = WavelengthRange.Min + wavelengthInterval / 2;
                 string str = "";
                 for (int row = FSTime.GetLength(0) - 1; row >= 0; row--)

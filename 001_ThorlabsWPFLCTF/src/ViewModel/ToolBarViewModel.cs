@@ -337,7 +337,9 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         /// <summary> Do something with the ConnectionDroped argument.</summary>
         private void ConnectionDroped(ConnectionDropedArgs e)
         {
-            // Runs when another component reports that the connection was lost.
+            // Runs when another component reports that the connection was lost; like Disconnect,
+            // it stops polling before the port closes.
+            poolingService.StopPooling();
             dataService.TryCloseDevice();
             IsConnected = false;
 
