@@ -37,7 +37,7 @@ namespace Thorlabs.WPF.SharedLibrary.Logger
                     }
                 }
             }
-            StackTrace st = new StackTrace(true);
+            StackTrace st = new StackTrace(false);
             MethodBase mb = st.GetFrame(2).GetMethod();
             return LogManager.GetLogger(mb.DeclaringType);
         }
