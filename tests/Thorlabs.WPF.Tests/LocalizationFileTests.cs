@@ -72,7 +72,7 @@ namespace Thorlabs.WPF.Tests
             Assert.Equal(new[] { "en-US", "zh-CN" }, languages.Select(l => l.LanguageName));
             foreach (SupportLanguage language in languages)
             {
-                language.IntiLocalizer(Path.Combine(folder, section.LocationDir, language.MetadataFileName));
+                language.InitLocalizer(Path.Combine(folder, section.LocationDir, language.MetadataFileName));
             }
 
             // A missing key comes back as the very string passed in. English texts may equal their

@@ -24,7 +24,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 {
     public class FrontPanelViewModel : ViewModelBase
     {
-        public MyObservableCollection<SequenceModel> WavelegnthSequences { get; set; }
+        public MyObservableCollection<SequenceModel> WavelengthSequences { get; set; }
 
         #region Fields
 
@@ -51,11 +51,11 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             dataService = localServiceLocator.GetInstance<DataService>() as KURIOSDataService;
             messenger = localServiceLocator.GetInstance<IMessenger>();
 
-            WavelegnthSequences = new MyObservableCollection<SequenceModel>();
+            WavelengthSequences = new MyObservableCollection<SequenceModel>();
             copyItems = new List<SequenceModel>();
 
             SetCommand();
-            RegistMesserger();   
+            RegisterMessenger();   
 
             BandwidthVis = Visibility.Collapsed;
             fsTimeDictionary = new Dictionary<BandWidthModes, double[,]>();
@@ -83,7 +83,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 // Trigger Mode
                 TriggerMode = CurTriggerMode,
                 // Sequences
-                Sequences = WavelegnthSequences
+                Sequences = WavelengthSequences
             };
             if (RepositoryManager.SaveProfile(deviceProfile))
                 messenger.Send(new StatusMessageArgs("Saveprofilesuccessfully"));
@@ -116,7 +116,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 Wavelength = deviceProfileModel.Wavelength;
 
                 // Confirm Sequences
-                WavelegnthSequences.Clear();
+                WavelengthSequences.Clear();
 
                 dataService.Set_DeleteSequence(0, true);
 
@@ -125,7 +125,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                     foreach (SequenceModel model in deviceProfileModel.Sequences)
                     {
                         dataService.Set_InsertSequence(model, true);
-                        WavelegnthSequences.Add(model);
+                        WavelengthSequences.Add(model);
                     }
                 }
                 messenger.Send(new StatusMessageArgs("Loadprofilesuccessfully"));
@@ -476,7 +476,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         #endregion
 
         #region Register Messenger
-        private void RegistMesserger()
+        private void RegisterMessenger()
         {
             messenger.Register<GetDeviceValueArgs>(this, GetDeviceValue);
             messenger.Register<LoadProfileEventArgs>(this, OnLoadProfile);
@@ -488,10 +488,10 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
 
 
-        // This method is for drag and drop method only, do not change the value of WavelegnthSequences without dataService.set_xxx
+        // This method is for drag and drop method only, do not change the value of WavelengthSequences without dataService.set_xxx
         /// <summary>
         /// Dragged to an unlocated area or target area off-list.
-        /// There are two positive occaisons: 1. Delete the item. 2. Move the item to the targetApp.
+        /// There are two positive occasions: 1. Delete the item. 2. Move the item to the targetApp.
         /// In such case, only remove the item from the ItemSource of the source.
         /// Widely used in DragHandler.
         /// </summary>
@@ -499,21 +499,21 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         public void DragSourceAction(int indexToBeRemoved)
         {
             dataService.Set_DeleteSequence(indexToBeRemoved + 1, true);
-            WavelegnthSequences.RemoveAt(indexToBeRemoved);
+            WavelengthSequences.RemoveAt(indexToBeRemoved);
             RefreshID();
             InitSequence();
         }
 
         /// <summary>
-        /// Data drapping from another place or another column of the current place is handled by this method.
+        /// Data dragging from another place or another column of the current place is handled by this method.
         /// Add the dragging object to current view model.
         /// </summary>
         /// <param name="indexToBeInsert"></param>
         /// <param name="model"></param>
         public void DragTargetAction(int indexToBeInsert, SequenceModel model)
         {
-            indexToBeInsert = indexToBeInsert > WavelegnthSequences.Count ? WavelegnthSequences.Count : indexToBeInsert;
-            WavelegnthSequences.Insert(indexToBeInsert, model);
+            indexToBeInsert = indexToBeInsert > WavelengthSequences.Count ? WavelengthSequences.Count : indexToBeInsert;
+            WavelengthSequences.Insert(indexToBeInsert, model);
             RefreshID();
             dataService.Set_InsertSequence(model, true);
             InitSequence();
@@ -536,7 +536,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
             if (SelectedIndex == -1)
                 SelectedIndex = 0;
-            WavelegnthSequences.Insert(SelectedIndex, model);
+            WavelengthSequences.Insert(SelectedIndex, model);
             RefreshID();
             dataService.Set_InsertSequence(model, true);
             InitSequence();
@@ -552,7 +552,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 return;
 
             List<SequenceModel> tempList = new List<SequenceModel>();
-            foreach (var item in WavelegnthSequences)
+            foreach (var item in WavelengthSequences)
             {
                 foreach (var selectItem in selectItems)
                 {
@@ -566,7 +566,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             {
                 dataService.Set_DeleteSequence(tempList[i].ID, true);
             }
-            WavelegnthSequences.RemoveRange(tempList);
+            WavelengthSequences.RemoveRange(tempList);
 
             RefreshID();
             InitSequence();
@@ -574,7 +574,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
         private void DataGridDeleteAll()
         {
-            WavelegnthSequences.Clear();
+            WavelengthSequences.Clear();
             dataService.Set_DeleteSequence(0, true);
             InitSequence();
         }
@@ -585,7 +585,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 return;
 
             copyItems.Clear();
-            foreach (var item in WavelegnthSequences)
+            foreach (var item in WavelengthSequences)
             {
                 foreach (var selectItem in selectItems)
                 {
@@ -598,7 +598,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             {
                 dataService.Set_DeleteSequence(copyItems[i].ID, true);
             }
-            WavelegnthSequences.RemoveRange(copyItems);
+            WavelengthSequences.RemoveRange(copyItems);
 
             RefreshID();
             InitSequence();
@@ -612,7 +612,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 return;
 
             copyItems.Clear();
-            foreach (var item in WavelegnthSequences)
+            foreach (var item in WavelengthSequences)
             {
                 foreach (var selectItem in selectItems)
                 {
@@ -627,18 +627,18 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         {
             if (copyItems.Count == 0)
                 return;
-            if (SelectedIndex == -1 || SelectedIndex > WavelegnthSequences.Count - 1)
+            if (SelectedIndex == -1 || SelectedIndex > WavelengthSequences.Count - 1)
                 return;
 
             foreach (var item in copyItems)
             {
-                if (SelectedIndex > WavelegnthSequences.Count - 1)
+                if (SelectedIndex > WavelengthSequences.Count - 1)
                     break;
-                WavelegnthSequences[SelectedIndex].Interval = item.Interval;
-                WavelegnthSequences[SelectedIndex].Wavelength = item.Wavelength;
-                WavelegnthSequences[SelectedIndex].BandWidthModes = item.BandWidthModes;
+                WavelengthSequences[SelectedIndex].Interval = item.Interval;
+                WavelengthSequences[SelectedIndex].Wavelength = item.Wavelength;
+                WavelengthSequences[SelectedIndex].BandWidthModes = item.BandWidthModes;
 
-                dataService.Set_SetSequence(WavelegnthSequences[SelectedIndex], true);
+                dataService.Set_SetSequence(WavelengthSequences[SelectedIndex], true);
                 SelectedIndex++;
             }
             InitSequence();
@@ -661,9 +661,9 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 });
             }
             if (SelectedIndex == -1)
-                WavelegnthSequences.AddRange(tempList);
+                WavelengthSequences.AddRange(tempList);
             else
-                WavelegnthSequences.InsertRange(SelectedIndex, tempList);
+                WavelengthSequences.InsertRange(SelectedIndex, tempList);
 
             RefreshID();
 
@@ -677,25 +677,25 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
         private void DataGridApplyIntervalTimeToAll()
         {
-            if (SelectedIndex == -1 || SelectedIndex == WavelegnthSequences.Count)
+            if (SelectedIndex == -1 || SelectedIndex == WavelengthSequences.Count)
                 return;
-            dataService.Set_DefaultIntervalTime(WavelegnthSequences[SelectedIndex].Interval, true);
+            dataService.Set_DefaultIntervalTime(WavelengthSequences[SelectedIndex].Interval, true);
             InitSequence();
         }
 
         private void DataGridApplyWavelengthToAll()
         {
-            if (SelectedIndex == -1 || SelectedIndex == WavelegnthSequences.Count)
+            if (SelectedIndex == -1 || SelectedIndex == WavelengthSequences.Count)
                 return;
-            dataService.Set_DefaultWavelength(WavelegnthSequences[SelectedIndex].Wavelength, true);
+            dataService.Set_DefaultWavelength(WavelengthSequences[SelectedIndex].Wavelength, true);
             InitSequence();
         }
 
         private void DataGridApplyBandwidthToAll()
         {
-            if (SelectedIndex == -1 || SelectedIndex == WavelegnthSequences.Count)
+            if (SelectedIndex == -1 || SelectedIndex == WavelengthSequences.Count)
                 return;
-            dataService.Set_DefaultBandwidth((int)WavelegnthSequences[SelectedIndex].BandWidthModes, true);
+            dataService.Set_DefaultBandwidth((int)WavelengthSequences[SelectedIndex].BandWidthModes, true);
             InitSequence();
         }
 
@@ -711,12 +711,12 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             StreamWriter streamWriter = new StreamWriter(stream, Encoding.ASCII);
             string str = "";
             Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Thorlabs.WPF.SharedLibrary.Localization.ILocalizationService>();
-            for (int i = 0; i < WavelegnthSequences.Count; i++)
+            for (int i = 0; i < WavelengthSequences.Count; i++)
             {
                 str = "";
-                str += WavelegnthSequences[i].Wavelength.ToString() + ",";
-                str += WavelegnthSequences[i].Interval.ToString() + ",";
-                str += WavelegnthSequences[i].BandWidthModes.ToString();
+                str += WavelengthSequences[i].Wavelength.ToString() + ",";
+                str += WavelengthSequences[i].Interval.ToString() + ",";
+                str += WavelengthSequences[i].BandWidthModes.ToString();
                 streamWriter.WriteLine(str);
             }
             streamWriter.Close();
@@ -733,7 +733,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 return;
             try
             {
-                WavelegnthSequences.Clear();
+                WavelengthSequences.Clear();
                 dataService.Set_DeleteSequence(0, true);
 
                 FileStream stream = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
@@ -760,11 +760,11 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                         BandWidthModes = BandwidthEnable ? result2 : _availableBandwidthModes.FirstOrDefault(x => x != BandWidthModes.black)
                     };
                     num++;
-                    WavelegnthSequences.Add(model);
+                    WavelengthSequences.Add(model);
                 }
                 stream.Close();
                 streamReader.Close();
-                foreach (var item in WavelegnthSequences)
+                foreach (var item in WavelengthSequences)
                     dataService.Set_InsertSequence(item, true);
                 InitSequence();
             }
@@ -783,7 +783,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         private void RefreshID()
         {
             int i = 1;
-            foreach (var item in WavelegnthSequences)
+            foreach (var item in WavelengthSequences)
             {
                 item.ID = i;
                 i++;
@@ -943,11 +943,11 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 Mouse.OverrideCursor = Cursors.Wait;
             });
 
-            WavelegnthSequences.Clear();
+            WavelengthSequences.Clear();
             try
             {
                 var list = dataService.Get_AllSequences();
-                WavelegnthSequences.AddRange(list);
+                WavelengthSequences.AddRange(list);
             }
             catch (DeviceException ex)
             {
@@ -1007,23 +1007,23 @@ namespace Thorlabs.WPF.LCTF.ViewModel
         #endregion
 
         /// <summary>
-        /// Interact with DataService. Value of SequenceModel will be sent to kURIS.
-        /// New added model should be added into WavelengthSeqeunces view-model.
+        /// Interact with DataService. Value of SequenceModel will be sent to the device.
+        /// New added model should be added into WavelengthSequences view-model.
         /// </summary>
         public void InsertSeqModel(SequenceModel model)
         {
-            model.ID = WavelegnthSequences.Count + 1;
+            model.ID = WavelengthSequences.Count + 1;
             model.Wavelength = defaultWaveLength;
             model.Interval = defaultInterval;
             model.BandWidthModes = defaultBandWidthMode;
-            WavelegnthSequences.Add(model);
+            WavelengthSequences.Add(model);
 
             dataService.Set_InsertSequence(model, true);
             InitSequence();
         }
 
         /// <summary>
-        /// Interact with DataService. Value of SequenceModel will be sent to kURIS.
+        /// Interact with DataService. Value of SequenceModel will be sent to the device.
         /// </summary>        
         /// <param name="sqModel"></param>
         public void SetSequence(SequenceModel sqModel)

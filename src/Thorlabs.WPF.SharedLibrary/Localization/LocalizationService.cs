@@ -38,14 +38,14 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
                 }
 
                 _currentLanguage = value;
-                _currentLanguage.IntiLocalizer(Path.Combine(LocFileDir, _currentLanguage.MetadataFileName));
+                _currentLanguage.InitLocalizer(Path.Combine(LocFileDir, _currentLanguage.MetadataFileName));
                 RaisePropertyChanged(() => this.CurrentLanguage);
                 if (m_languageChanged != null)
                     m_languageChanged(this, new EventArgs());
             }
         }
 
-        private void IntiFromConfigFile()
+        private void InitFromConfigFile()
         {
             LocalizationConfig section = ThorlabsProduct.AppConfig.GetSection("localization") as LocalizationConfig;
             if (section == null) return;
@@ -64,7 +64,7 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         }
         private LocalizationService()
         {
-            IntiFromConfigFile();
+            InitFromConfigFile();
 
             //如果没有设置，取默认值
             if (!ThorlabsProduct.PersonalizationConfig.AppSettings.Settings.AllKeys.Contains(curLanKey))

@@ -66,7 +66,7 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         /// <summary>
         /// 从指定文件初始化本地化，若文件不存在，抛异常
         /// </summary>
-        public void IntiLocalizer(string Path)
+        public void InitLocalizer(string Path)
         {
             if(_localizer != null){
                 return;
