@@ -28,8 +28,8 @@ namespace Thorlabs.WPF.LCTF.DataServices
         /// example, "550.5" would read as 5505.
         /// </summary>
         private static CultureInfo culture = new CultureInfo("en");
-        public KURIOSDataService(IGenericDeviceCommandProvider i)
-            : base(i)
+        public KURIOSDataService(IGenericDeviceCommandProvider provider)
+            : base(provider)
         {
            
         }
@@ -278,11 +278,11 @@ namespace Thorlabs.WPF.LCTF.DataServices
                         {
                             SequenceModel m = new SequenceModel();
                             m.ID = i + 1;
-                            double lambada;
-                            if (double.TryParse(items[0], NumberStyles.Any, culture, out lambada))
+                            double wavelength;
+                            if (double.TryParse(items[0], NumberStyles.Any, culture, out wavelength))
                             {
                                 // The cast truncates toward zero, so 550.7 becomes 550.
-                                m.Wavelength = (int)lambada;
+                                m.Wavelength = (int)wavelength;
                             }
                             else
                             {
@@ -358,18 +358,18 @@ namespace Thorlabs.WPF.LCTF.DataServices
             {
                 throw new DeviceException("Incorrect format Fast switching time");
             }
-            string[] vlaues = str.Split(' ');
+            string[] values = str.Split(' ');
             // Values beyond dimension squared are ignored, and fewer throw. Example with dimension
             // 2 and reply "12 30 45 7": element [1,0] takes index 1*2+0 = 2, which is 45, and is
             // stored as 4.5 after the division by ten.
-            if (vlaues.Length >= times.Length)
+            if (values.Length >= times.Length)
             {
                 for (int i = 0; i < times.GetLength(0); i++)
                 {
                     for (int j = 0; j < times.GetLength(1); j++)
                     {
                         double time = 0;
-                        if (double.TryParse(vlaues[i * times.GetLength(1) + j], NumberStyles.Any, culture, out time))
+                        if (double.TryParse(values[i * times.GetLength(1) + j], NumberStyles.Any, culture, out time))
                         {
                             times[i, j] = time / 10.0;
                         }

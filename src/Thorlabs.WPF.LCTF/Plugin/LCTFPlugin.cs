@@ -212,13 +212,13 @@ namespace Thorlabs.WPF.LCTF.Plugin
             List<string> filterResult = null;
             try
             {
-                byte[] sb = new byte[256];
-                GenericDeviceCommandProvider.Instance.List(sb, 256);
+                byte[] buffer = new byte[256];
+                GenericDeviceCommandProvider.Instance.List(buffer, 256);
 
                 // The device list arrives as text in a 256-byte buffer; only the first 255 bytes
                 // are decoded, trailing null characters trimmed, and the rest split on commas with
                 // empty entries dropped.
-                resultArray = System.Text.Encoding.UTF8.GetString(sb, 0, 255).TrimEnd(new char[] { '\0' }).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                resultArray = System.Text.Encoding.UTF8.GetString(buffer, 0, 255).TrimEnd(new char[] { '\0' }).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             }
             catch (Exception err)
             {
@@ -360,14 +360,14 @@ namespace Thorlabs.WPF.LCTF.Plugin
                 {
                     action.Parameters = new List<ActionParameter>();
                     var parameters = node.Elements("Parameters").Elements("parameter");
-                    foreach (var _node in parameters)
+                    foreach (var parameterNode in parameters)
                     {
                         // Each parameter needs Name, ParamType, Max, Min and Unit attributes; Max
                         // and Min are parsed with the current culture.
-                        var param = new ActionParameter() { Name = _node.Attribute("Name").Value, ParamType = (BaseType)Enum.Parse(typeof(BaseType), _node.Attribute("ParamType").Value), Max = double.Parse(_node.Attribute("Max").Value), Min = double.Parse(_node.Attribute("Min").Value), Unit = _node.Attribute("Unit").Value };
+                        var param = new ActionParameter() { Name = parameterNode.Attribute("Name").Value, ParamType = (BaseType)Enum.Parse(typeof(BaseType), parameterNode.Attribute("ParamType").Value), Max = double.Parse(parameterNode.Attribute("Max").Value), Min = double.Parse(parameterNode.Attribute("Min").Value), Unit = parameterNode.Attribute("Unit").Value };
                         if (param.ParamType == BaseType.Enum)
                         {
-                            param.EnumDefinition = _node.Attribute("EnumDefinition").Value;
+                            param.EnumDefinition = parameterNode.Attribute("EnumDefinition").Value;
                         }
                         action.Parameters.Add(param);
                     }

@@ -745,19 +745,19 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 while ((str = streamReader.ReadLine()) != null)
                 {
                     strArray = str.Split(',');
-                    int result1;
-                    if (strArray.Length < 3 || !int.TryParse(strArray[0], out int result))
+                    int interval;
+                    if (strArray.Length < 3 || !int.TryParse(strArray[0], out int wavelength))
                         break;
-                    if (!int.TryParse(strArray[1], out result1))
+                    if (!int.TryParse(strArray[1], out interval))
                         break;
-                    if (!Enum.TryParse<BandWidthModes>(strArray[2], out BandWidthModes result2))
+                    if (!Enum.TryParse<BandWidthModes>(strArray[2], out BandWidthModes bandWidthMode))
                         break;
                     var model = new SequenceModel()
                     {
                         ID = num,
-                        Wavelength = result,
-                        Interval = result1,
-                        BandWidthModes = BandwidthEnable ? result2 : _availableBandwidthModes.FirstOrDefault(x => x != BandWidthModes.black)
+                        Wavelength = wavelength,
+                        Interval = interval,
+                        BandWidthModes = BandwidthEnable ? bandWidthMode : _availableBandwidthModes.FirstOrDefault(x => x != BandWidthModes.black)
                     };
                     num++;
                     WavelengthSequences.Add(model);
@@ -811,10 +811,10 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                 TempStatus tempStatus = dataService.Get_Status();
                 if (e.IsCanceled)
                     return;
-                double t = dataService.Get_Temperature();
+                double temperature = dataService.Get_Temperature();
                 if (e.IsCanceled)
                     return;
-                Temperature = t;
+                Temperature = temperature;
                 TempStatus = tempStatus;
                 if (pauseUpdateControlPanel)
                     return;

@@ -251,12 +251,12 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             // The identity reply is split on spaces and carriage returns, and tokens 1, 2 and 5
             // are read below, so a reply with fewer than six tokens throws
             // IndexOutOfRangeException.
-            var searchNums = dataService.Get_Id().Split(new char[] { ' ', '\r' });
+            var idTokens = dataService.Get_Id().Split(new char[] { ' ', '\r' });
             // A model token starting with "KURIOS2" drops three leading characters from tokens 2
             // and 5 and any other drops two; with 2, a token "AB212300" becomes "212300".
-            int position = searchNums[1].StartsWith("KURIOS2") ? 3 : 2;
-            string str1 = searchNums[2].Remove(0, position);
-            string str2 = searchNums[5].Remove(0, position);
+            int position = idTokens[1].StartsWith("KURIOS2") ? 3 : 2;
+            string firstSerialNumber = idTokens[2].Remove(0, position);
+            string secondSerialNumber = idTokens[5].Remove(0, position);
 
             int iSNSeparateNumber;
 
@@ -268,10 +268,10 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
             // Sets the shared static generation that the rest of this method, and any other code
             // reading KuriosProduct, relies on.
-            if (searchNums[1].StartsWith("KURIOS2"))
+            if (idTokens[1].StartsWith("KURIOS2"))
             {
                 KuriosProduct.KuriosGeneration = 2;
-                KuriosProduct.K2Name = searchNums[1];
+                KuriosProduct.K2Name = idTokens[1];
             }
             else
             {
@@ -281,7 +281,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             // For generation 1 only, warns when the first number is at or above the threshold and
             // the two trimmed tokens differ; int.Parse throws if the first one is not numeric,
             // which fails the connection.
-            if (KuriosProduct.KuriosGeneration == 1 && int.Parse(str1) >= iSNSeparateNumber && str1 != str2)
+            if (KuriosProduct.KuriosGeneration == 1 && int.Parse(firstSerialNumber) >= iSNSeparateNumber && firstSerialNumber != secondSerialNumber)
             {
                 MessageBox.Show(LocalizationService.GetInstance().GetString("CheckSNCNWords"), LocalizationService.GetInstance().GetString("DeviceMismatch"), MessageBoxButton.OK, MessageBoxImage.Warning);
             }

@@ -136,20 +136,20 @@ namespace Thorlabs.WPF.SharedLibrary.Control
             bool toReturn = false;
             bool canceled = false;
 
-            var ofDialog = CreateFileDialog(filter);
+            var saveDialog = CreateFileDialog(filter);
 
             path = null;
             // Shows the same dialog again after every rejected file. Returns true with the chosen
             // path, or false with path left null once the user cancels.
             while (!canceled)
             {
-                var result = ofDialog.ShowDialog();
+                var result = saveDialog.ShowDialog();
 
                 if (result.GetValueOrDefault() && result != null)
                 {
-                    if (IsFileGoodForWriting(ofDialog.FileName))
+                    if (IsFileGoodForWriting(saveDialog.FileName))
                     {
-                        path = ofDialog.FileName;
+                        path = saveDialog.FileName;
                         canceled = true;
                         toReturn = true;
                     }

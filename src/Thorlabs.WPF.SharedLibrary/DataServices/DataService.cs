@@ -44,7 +44,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
 
         private void QueueExecution()
         {
-            ExecutionObject ExecutionObject = null;
+            ExecutionObject executionObject = null;
             while (!_isStopQueue)
             {
                 // An AutoResetEvent merges several Set calls into one wake-up, so the inner loop
@@ -53,9 +53,9 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 _autoResetEve.WaitOne();
                 while (!SerialQueue.IsEmpty)
                 {
-                    if (SerialQueue.TryDequeue(out ExecutionObject))
+                    if (SerialQueue.TryDequeue(out executionObject))
                     {
-                        ExecutionObject.Invoke();
+                        executionObject.Invoke();
                     }
                 }
             }
@@ -170,10 +170,10 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 // it.
                 return 0;
             };
-            ExecutionObject Execution = new ExecutionObject(closefunc);
-            SerialQueue.Enqueue(Execution);
+            ExecutionObject execution = new ExecutionObject(closefunc);
+            SerialQueue.Enqueue(execution);
             _autoResetEve.Set();
-            int result = (int)Execution.WaitResult();
+            int result = (int)execution.WaitResult();
             return result == 0 ? true : false;
         }
 
@@ -181,7 +181,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         {
             error = null;
             Func<object> setFunc = () => { return commandProvider.Set(_deviceHandle, command, 256); };
-            ExecutionObject Execution = new ExecutionObject(setFunc);
+            ExecutionObject execution = new ExecutionObject(setFunc);
             // The ExecutionObject is built before this check, but it is only queued when
             // connected.
             if (!IsConnected || _deviceHandle < 0)
@@ -190,9 +190,9 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 return false;
             }
 
-            SerialQueue.Enqueue(Execution);
+            SerialQueue.Enqueue(execution);
             _autoResetEve.Set();
-            int result = (int)Execution.WaitResult();
+            int result = (int)execution.WaitResult();
             // Provider codes: 0 means success, 234 undefined command, 235 and 236 both time out,
             // 237 invalid string buffer. Any other code is reported as unknown.
             switch (result)
@@ -226,12 +226,12 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
         public void TrySetDeviceValue(string command)
         {
             Func<object> setFunc = () => { return commandProvider.Set(_deviceHandle, command, 256); };
-            ExecutionObject Execution = new ExecutionObject(setFunc);
+            ExecutionObject execution = new ExecutionObject(setFunc);
             if (!IsConnected || _deviceHandle < 0)
             {
                 return;
             }
-            SerialQueue.Enqueue(Execution);
+            SerialQueue.Enqueue(execution);
             _autoResetEve.Set();
         }
 
@@ -286,12 +286,12 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
 
                 return result; 
             };
-            ExecutionObject Execution = new ExecutionObject(setFunc);
+            ExecutionObject execution = new ExecutionObject(setFunc);
             if (!IsConnected || _deviceHandle < 0)
             {
                 return;
             }
-            SerialQueue.Enqueue(Execution);
+            SerialQueue.Enqueue(execution);
             _autoResetEve.Set();
         }
 
@@ -314,15 +314,15 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 // worker fills the captured buffer, and it is read only after WaitResult returns.
                 byte[] buffer = new byte[returnlength];
                 Func<object> getfunc = () => { return commandProvider.Get(_deviceHandle, command, buffer); };
-                ExecutionObject Execution = new ExecutionObject(getfunc);
+                ExecutionObject execution = new ExecutionObject(getfunc);
                 if (!IsConnected || _deviceHandle < 0)
                 {
                     error = "connection is closed";
                     return null;
                 }
-                SerialQueue.Enqueue(Execution);
+                SerialQueue.Enqueue(execution);
                 _autoResetEve.Set();
-                int result = (int)Execution.WaitResult();
+                int result = (int)execution.WaitResult();
                 var t = Encoding.UTF8.GetString(buffer, 0, returnlength);
                 
                 if (result == 0)

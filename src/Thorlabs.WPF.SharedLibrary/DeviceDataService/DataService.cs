@@ -45,15 +45,15 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
         #region Method
         private void QueueExecution()
         {
-            ExecutionObject result = null;
+            ExecutionObject executionObject = null;
             while (!_isStopQueue)
             {
                 _autoResetEve.WaitOne();
                 while (!SerialQueue.IsEmpty)
                 {
-                    if (SerialQueue.TryDequeue(out result))
+                    if (SerialQueue.TryDequeue(out executionObject))
                     {
-                        result.Invoke();
+                        executionObject.Invoke();
                     }
                 }
             }

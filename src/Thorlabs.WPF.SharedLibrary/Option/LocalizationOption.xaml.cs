@@ -27,8 +27,8 @@ namespace Thorlabs.WPF.SharedLibrary.Option
         /// </summary>
         private void LanguageItemsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            SupportLanguage CurLanService= locService.CurrentLanguage;
-            if (CurLanService == LanguageItems.SelectedItem)
+            SupportLanguage currentLanguage= locService.CurrentLanguage;
+            if (currentLanguage == LanguageItems.SelectedItem)
             {
                 return;
             }
