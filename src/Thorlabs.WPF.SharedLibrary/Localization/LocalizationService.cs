@@ -17,7 +17,6 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         #region public method
         private SupportLanguage _currentLanguage;
         private static readonly ILocalizationService instance;
-        private LanguageChangedHandler m_languageChanged;
 
         public ConfigurationElementCollection<SupportLanguage> SupportLanguages { get; set; }
 
@@ -40,8 +39,8 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
                 _currentLanguage = value;
                 _currentLanguage.InitLocalizer(Path.Combine(LocFileDir, _currentLanguage.MetadataFileName));
                 RaisePropertyChanged(() => this.CurrentLanguage);
-                if (m_languageChanged != null)
-                    m_languageChanged(this, new EventArgs());
+                if (LanguageChanged != null)
+                    LanguageChanged(this, new EventArgs());
             }
         }
 
@@ -158,33 +157,7 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         #endregion
 
         #region event
-        public event LanguageChangedHandler LanguageChanged
-        {
-            add
-            {
-                LanguageChangedHandler handler2;
-                LanguageChangedHandler languageChanged = this.m_languageChanged;
-                do
-                {
-                    handler2 = languageChanged;
-                    LanguageChangedHandler handler3 = (LanguageChangedHandler)Delegate.Combine(handler2, value);
-                    languageChanged = System.Threading.Interlocked.CompareExchange<LanguageChangedHandler>(ref this.m_languageChanged, handler3, handler2);
-                }
-                while (languageChanged != handler2);
-            }
-            remove
-            {
-                LanguageChangedHandler handler2;
-                LanguageChangedHandler languageChanged = this.m_languageChanged;
-                do
-                {
-                    handler2 = languageChanged;
-                    LanguageChangedHandler handler3 = (LanguageChangedHandler)Delegate.Remove(handler2, value);
-                    languageChanged = System.Threading.Interlocked.CompareExchange<LanguageChangedHandler>(ref this.m_languageChanged, handler3, handler2);
-                }
-                while (languageChanged != handler2);
-            }
-        }
+        public event LanguageChangedHandler LanguageChanged;
         #endregion
 
         /// <summary>
