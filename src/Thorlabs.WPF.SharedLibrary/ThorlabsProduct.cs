@@ -85,7 +85,7 @@ namespace Thorlabs.WPF.SharedLibrary
         /// <value>The development mode.</value>
         public static String DevelopmentMode
         {
-            get { return ConfigurationManager.AppSettings["DevelopmentMode"]; ; }
+            get { return ConfigurationManager.AppSettings["DevelopmentMode"]; }
         }
         /// <summary>
         /// Gets the company web site URL.
@@ -116,8 +116,7 @@ namespace Thorlabs.WPF.SharedLibrary
         {
             get
             {
-                return "mailto:techsupport@vendor.example?subject=Software Help&body=Dear:%0A%0DThis is a help mail.  \r\n " +
-                       "";
+                return "mailto:techsupport@vendor.example?subject=Software Help&body=Dear:%0A%0DThis is a help mail.  \r\n ";
             }
         }
 

@@ -124,7 +124,7 @@ namespace Thorlabs.WPF.LCTF.Model
             writer.WriteElementString("Bandwidth_Mode", this.BandWidthMode.ToString());
             // Mirrors the Control_Mode parsing in ReadXml: Manual alone, otherwise mode and
             // trigger separated by a space.
-            string mode = ControlMode == ControlModes.Manual ? ControlMode.ToString() : $"{ControlMode.ToString()} {TriggerMode.ToString()}";
+            string mode = ControlMode == ControlModes.Manual ? ControlMode.ToString() : $"{ControlMode} {TriggerMode}";
             writer.WriteElementString("Control_Mode", mode);
 
             // The three lists are written in the same sequence order so ReadXml can pair them by

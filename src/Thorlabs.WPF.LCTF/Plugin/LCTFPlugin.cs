@@ -232,7 +232,7 @@ namespace Thorlabs.WPF.LCTF.Plugin
                 return 0;
             }
 
-            filterResult = resultArray.Where(result => !result.StartsWith("\0", StringComparison.Ordinal)).ToList<string>();
+            filterResult = resultArray.Where(result => !result.StartsWith("\0", StringComparison.Ordinal)).ToList();
             // Entries come in pairs of id then description; an id is kept when its description
             // contains the product short display name, ignoring case, and a last id without a
             // description is passed over. For example, "A1,filter unit,B2,other" with short name

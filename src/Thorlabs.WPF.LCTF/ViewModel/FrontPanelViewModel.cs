@@ -710,7 +710,6 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             FileStream stream = new FileStream(dlg.FileName, FileMode.Create);
             StreamWriter streamWriter = new StreamWriter(stream, Encoding.ASCII);
             string str = "";
-            Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Thorlabs.WPF.SharedLibrary.Localization.ILocalizationService>();
             for (int i = 0; i < WavelengthSequences.Count; i++)
             {
                 str = "";

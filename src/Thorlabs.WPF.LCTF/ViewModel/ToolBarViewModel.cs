@@ -193,8 +193,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                     // Set before the task starts so that a second click is ignored by the guard
                     // above while the port is opening.
                     IsConnecting = true;
-                    Task task;
-                    task = new Task(() =>
+                    Task task = new Task(() =>
                     {
                         Connect(portNumber);
                     });

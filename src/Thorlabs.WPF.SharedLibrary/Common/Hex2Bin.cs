@@ -24,9 +24,7 @@ namespace Thorlabs.WPF.SharedLibrary.Common
             runStart = 0;
             szBin = null;
             String szHex = "";
-            Boolean isSucc = false;
-            
-            isSucc = ParseHexFile(HexReader, out szHex, out fileStart, out runStart);
+            Boolean isSucc = ParseHexFile(HexReader, out szHex, out fileStart, out runStart);
             if (isSucc == false)
             {
                 return false;

@@ -54,7 +54,7 @@ namespace Thorlabs.WPF.SharedLibrary.Control
             // If the log file exists, LoadLogContent replaces the placeholder, so the check below
             // sees the log text instead.
             LoadLogContent();
-            var s = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd).Text as string;
+            var s = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd).Text;
             // Any document containing this phrase disables both buttons, including a loaded log
             // file that happens to contain it.
             if (s.Contains("No Error log found."))
@@ -100,7 +100,7 @@ namespace Thorlabs.WPF.SharedLibrary.Control
             var textRange = new TextRange(richTextBox1.Document.ContentStart, richTextBox1.Document.ContentEnd);
             // Copies the whole visible document as plain text, whether it holds the loaded log or
             // the placeholder.
-            Clipboard.SetDataObject(textRange.Text as string);
+            Clipboard.SetDataObject(textRange.Text);
         }
 
 
@@ -114,7 +114,6 @@ namespace Thorlabs.WPF.SharedLibrary.Control
                 using (FileStream fStream = new FileStream(path, FileMode.Create))
                 {
                     var textRange = new TextRange(richTextBox1.Document.ContentStart, richTextBox1.Document.ContentEnd);
-                    DataFormats.Text.ToString();
                     textRange.Save(fStream, DataFormats.Text);
                 }
             }
@@ -145,7 +144,7 @@ namespace Thorlabs.WPF.SharedLibrary.Control
             {
                 var result = saveDialog.ShowDialog();
 
-                if (result.GetValueOrDefault() && result != null)
+                if (result.GetValueOrDefault())
                 {
                     if (IsFileGoodForWriting(saveDialog.FileName))
                     {

@@ -113,9 +113,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
             {
                 return null;
             }
-            var portsResult = ports.Where(result=>!result.StartsWith("\0", StringComparison.Ordinal)).ToList();
-
-            return portsResult;
+            return ports.Where(result=>!result.StartsWith("\0", StringComparison.Ordinal)).ToList();
         }
 
         /// <summary>
@@ -174,7 +172,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
             SerialQueue.Enqueue(execution);
             _autoResetEve.Set();
             int result = (int)execution.WaitResult();
-            return result == 0 ? true : false;
+            return result == 0;
         }
 
         public bool TrySetDeviceValue(string command, out string error)
@@ -216,7 +214,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                     error = "unknown error";
                     break;
             }
-            return result == 0 ? true : false;
+            return result == 0;
         }
 
         /// <summary>
@@ -281,7 +279,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                 {
                     // Runs the callback on the thread pool, so slow callback code cannot hold up
                     // the commands behind it in the queue.
-                    ThreadPool.QueueUserWorkItem((x) => { callBack.Invoke(result == 0 ? true : false, error); });
+                    ThreadPool.QueueUserWorkItem((x) => { callBack.Invoke(result == 0, error); });
                 }
 
                 return result; 
@@ -343,8 +341,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                                 stringBuilder.Append(ts[i]);
                                 stringBuilder.Append(@"\b");
                             }
-                            var toReturn = stringBuilder.ToString(0, stringBuilder.Length - 2);
-                            return toReturn;
+                            return stringBuilder.ToString(0, stringBuilder.Length - 2);
                         }
                         else if (ts.Length == 3)
                         {
@@ -364,8 +361,7 @@ namespace Thorlabs.WPF.SharedLibrary.DataServices
                                 stringBuilder.Append(ts[i]);
                                 stringBuilder.Append(@"\b");
                             }
-                            var toReturn = stringBuilder.ToString(0, stringBuilder.Length - 2);
-                            return toReturn;
+                            return stringBuilder.ToString(0, stringBuilder.Length - 2);
                         }
                         else if (ts.Length == 2)
                         {

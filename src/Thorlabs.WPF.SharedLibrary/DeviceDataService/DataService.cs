@@ -89,7 +89,6 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             string[] array = null;
             try
             {
-                bytes = new byte[256];
                 GenericDeviceCommandProvider.fnUART_LIBRARY_list(bytes, 256);
                 var res = Encoding.UTF8.GetString(bytes, 0, 255);
                 array = res.TrimEnd('\0').Split(',');
@@ -103,8 +102,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             {
                 return null;
             }
-            var result = array.Where((a) => !a.StartsWith("\0", StringComparison.Ordinal)).ToList();
-            return result;
+            return array.Where((a) => !a.StartsWith("\0", StringComparison.Ordinal)).ToList();
         }
 
         public bool TryOpenDevice(string serialNo, out string error)
@@ -177,8 +175,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
             }
             SerialQueue.Enqueue(executionObject);
             _autoResetEve.Set();
-            int result = -1;
-            result = (int)executionObject.WaitResult();
+            int result = (int)executionObject.WaitResult();
 
             switch (result)
             {
@@ -309,8 +306,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                 }
                 SerialQueue.Enqueue(executionObject);
                 _autoResetEve.Set();
-                int result = -1;
-                result = (int)executionObject.WaitResult();
+                int result = (int)executionObject.WaitResult();
              
                 var getResult = Encoding.UTF8.GetString(bytes, 0, returnlength);
                
@@ -328,8 +324,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                                 sb.Append(splitstring[i]);
                                 sb.Append("\\b");
                             }
-                            var tempRes = sb.ToString(0, sb.Length - 2);
-                            return tempRes;
+                            return sb.ToString(0, sb.Length - 2);
                         }
                         else if(splitstring.Length==3)
                         {
@@ -347,8 +342,7 @@ namespace Thorlabs.WPF.SharedLibrary.DeviceDataService
                                 sb.Append(splitstring[i]);
                                 sb.Append("\\b");
                             }
-                            var tempRes = sb.ToString(0, sb.Length - 2);
-                            return tempRes;
+                            return sb.ToString(0, sb.Length - 2);
                         }
                         else if(splitstring.Length==2)
                         {

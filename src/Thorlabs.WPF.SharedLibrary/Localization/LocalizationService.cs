@@ -145,12 +145,11 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
         /// <returns>@item的本地化的Binding</returns>
         public Binding GetBindingExpress(string item)
         {
-            LocConverter locHolder = new LocConverter(item);
             Binding locBinding = new Binding("CurrentLanguage")
             {
                 Source = this,
                 Mode = BindingMode.TwoWay,
-                Converter = locHolder,
+                Converter = new LocConverter(item),
             };
             return locBinding;
         }
@@ -179,8 +178,7 @@ namespace Thorlabs.WPF.SharedLibrary.Localization
             mb.Bindings.Add(b1);
             mb.Bindings.Add(binding);
 
-            LocConverter locConv = new LocConverter();
-            mb.Converter = locConv;
+            mb.Converter = new LocConverter();
 
             return mb;
         }

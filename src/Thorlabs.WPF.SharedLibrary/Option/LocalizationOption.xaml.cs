@@ -36,7 +36,7 @@ namespace Thorlabs.WPF.SharedLibrary.Option
             SupportLanguage checkItem = LanguageItems.SelectedItem as SupportLanguage;
             if (checkItem != null)
             {
-                locService.SetLanguage(LanguageItems.SelectedItem as SupportLanguage);
+                locService.SetLanguage(checkItem);
             }
         }
     }
