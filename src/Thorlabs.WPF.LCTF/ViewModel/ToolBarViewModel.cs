@@ -55,10 +55,10 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
         #region Fields
         /// <summary>
-        /// Holds the port number of the open connection, not a serial number read from the device;
-        /// it is reset to empty whenever the connection ends or fails.
+        /// The port number of the open connection; it is reset to empty whenever the connection
+        /// ends or fails.
         /// </summary>
-        private string _serialNo = null;
+        private string _portNumber = null;
         private bool _isStandAlone = false;
         private bool _isConnecting = false;
         private bool _isConnected = false;
@@ -220,7 +220,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
                         messenger.Send<StatusMessageArgs>(new StatusMessageArgs("Connectfailed"));
                         dataService.TryCloseDevice();
                         IsConnecting = false;
-                        _serialNo = "";
+                        _portNumber = "";
                     }, TaskContinuationOptions.NotOnRanToCompletion);
                     // Started only after both continuations are attached.
                     task.Start();
@@ -309,7 +309,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
 
             // The port is recorded and the connected state set only after every check has passed,
             // and polling starts last so it never queries an unopened device.
-            _serialNo = portNumber;
+            _portNumber = portNumber;
             IsConnected = true;
             poolingService.StartPooling();
         }
@@ -321,7 +321,7 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             poolingService.StopPooling();
             dataService.TryCloseDevice();
             IsConnected = false;
-            _serialNo = "";
+            _portNumber = "";
 
             // The main window title is reset only when the app runs stand-alone.
             if (_isStandAlone)
@@ -343,9 +343,9 @@ namespace Thorlabs.WPF.LCTF.ViewModel
             IsConnected = false;
 
             // Sends the disconnect notice on the default messenger, not the injected one, and does
-            // so before _serialNo is cleared so that the notice carries the port that was lost.
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new Thorlabs.PluginInterfaces.MessengerArgs.DeviceDisconnectArgs(_serialNo));
-            _serialNo = "";
+            // so before _portNumber is cleared so that the notice carries the port that was lost.
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new Thorlabs.PluginInterfaces.MessengerArgs.DeviceDisconnectArgs(_portNumber));
+            _portNumber = "";
 
             if (_isStandAlone)
             {
